@@ -77,6 +77,7 @@ public class GameManager : MonoBehaviour
 
     public void UnPauseGame()
     {
+      Menu.CurrentMenuState = Menu.MenuState.PlayingMenu;
       Time.timeScale = 1;
     }
 

@@ -1,10 +1,19 @@
 using UnityEngine;
+using TMPro;
 
 public class HUD : MonoBehaviour
 {
+    public TextMeshProUGUI textScore;
+
     void Awake()
     {
+        ScoreManager.onScoreUpdate += UpdateScoreUI;
+        ScoreManager.onResetScore += UpdateScoreUI;
+    }
 
+    void UpdateScoreUI()
+    {
+        textScore.text = GameManager.Instance.ScoreManager.Score.ToString();
     }
 
     void Start()

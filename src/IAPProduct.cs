@@ -1,6 +1,6 @@
 using UnityEngine;
 using TMPro;
-using Enhance;
+using static Enhance;
 
 public class IAPProduct : MonoBehaviour
 {
