@@ -68,7 +68,7 @@ namespace UnityEngine
     public static class Physics2D
     {
         public static Vector2 gravity = new Vector2(0, -9.81f);
-        const float RestTolerance = 0.25f;
+        const float RestTolerance = 0.05f;
 
         internal static void Reset() { gravity = new Vector2(0, -9.81f); }
 
