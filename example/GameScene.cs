@@ -135,7 +135,7 @@ public class GameScene
         Transform prefabs = Obj("Prefabs", root).transform;
         prefabs.gameObject.SetActive(false);
         CloudPlacer piece = MakeCloudPiece(prefabs);
-        for (int i = 0; i < 12; i++) Map.CloudList.Add(UnityEngine.Object.Instantiate(piece.gameObject, Map.transform));
+        for (int i = 0; i < 10; i++) Map.CloudList.Add(UnityEngine.Object.Instantiate(piece.gameObject, Map.transform));
         Map.startCloud = UnityEngine.Object.Instantiate(piece, Map.transform);
         Map.startCloud.name = "StartCloud";
         Map.startCloud.gameObject.SetActive(true);
@@ -339,7 +339,7 @@ public class GameScene
         piece.gameObject.SetActive(false);
         piece.idName = "Cloud";
         piece.triggerIndex = 2;
-        piece.allowedPieces.Add(new CloudPlacer.AllowedPieces { cloud = piece, RelativeOffset = new Vector2(4.85f, 0) });
+        piece.allowedPieces.Add(new CloudPlacer.AllowedPieces { cloud = piece, RelativeOffset = new Vector2(4.65f, 0.5f) });
         Transform holder = Obj("Holder", piece.transform).transform;
         CloudPicker mover = Obj<CloudPicker>("Mover", holder);
         Add<Animator>(mover);
