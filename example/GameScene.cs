@@ -184,8 +184,6 @@ public class GameScene
         Add<Toggle>(CheckpointMenu.CheckpointUIPrefab);
         Add<Animator>(CheckpointMenu.CheckpointUIPrefab);
         PlayButton = CheckpointMenu.PlayButton = Btn("Play", mainPanel.transform, CheckpointMenu.StartGameFromCheckpoint);
-        ButtonLimiter limiter = Add<ButtonLimiter>(PlayButton);
-        limiter.LockAfterClick = true;
 
         GameObject hudPanel = Obj("HUD", canvas, ui: true);
         Game.HUD = Add<HUD>(hudPanel);
@@ -264,6 +262,7 @@ public class GameScene
 
         Store = Obj<IAPProduct>("Store 100 Stars", canvas, ui: true);
         Add<Button>(Store);
+        Add<ButtonLimiter>(Store).LockAfterClick = true;
         Store.ProductIdentifier = "stars_100";
         Store.ProductStarValue = 100;
         Store.DisplayPrice = Label("Price", Store.transform);

@@ -57,7 +57,7 @@ public class DEBUG_SaveData : MonoBehaviour
 
     void UpdateUIValues()
     {
-        SaveManager.SaveGame cloudSave = new SaveManager.SaveGame();
+        SaveManager.SaveGame cloudSave = null;
         if(CloudManager._LoadCloudData() != null)
         {
             cloudSave = CloudManager._LoadCloudData();

@@ -43,6 +43,7 @@ namespace VoxelBusters.NativePlugins
         {
             public Dictionary<string, string> Values { get; set; } = new Dictionary<string, string>();
             public Dictionary<string, string> Synced { get; set; } = new Dictionary<string, string>();
+            public bool HasSynced { get; set; }
         }
 
         Store _local = new Store();
@@ -73,13 +74,14 @@ namespace VoxelBusters.NativePlugins
                 ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(CloudPath)).ToDictionary(p => p.Key, p => p.Value.GetRawText())
                 : new Dictionary<string, string>();
             string[] fromCloud = cloud.Keys.Union(_local.Synced.Keys).Where(k => Changed(cloud, _local.Synced, k)).ToArray();
-            bool initial = _local.Synced.Count == 0 && cloud.Count > 0;
+            bool initial = !_local.HasSynced && cloud.Count > 0;
             foreach (string key in _local.Values.Keys.Union(_local.Synced.Keys).Where(k => Changed(_local.Values, _local.Synced, k) && !fromCloud.Contains(k)).ToArray())
             {
                 if (_local.Values.TryGetValue(key, out string value)) cloud[key] = value; else cloud.Remove(key);
             }
             _local.Values = new Dictionary<string, string>(cloud);
             _local.Synced = new Dictionary<string, string>(cloud);
+            _local.HasSynced = true;
             Directory.CreateDirectory(Path.GetDirectoryName(CloudPath));
             File.WriteAllText(CloudPath, "{" + string.Join(",", cloud.Select(p => JsonSerializer.Serialize(p.Key) + ":" + p.Value)) + "}");
             Save();
