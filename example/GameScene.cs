@@ -105,8 +105,6 @@ public class GameScene
         starAnimator.AddTransition("Reset", "Idle");
         Collider(Star, 1, 1, true);
 
-        Menu = Obj<Menu>("Menu", canvas);
-        Menu.skinsOffset = new Vector3(-20, 0, 0);
         Transform skinsStand = Obj("Skins", root, -20, 0).transform;
         Skin[] skins = { MakeSkin(skinsStand, "Paca", "S0", 0), MakeSkin(skinsStand, "Llama", "S1", 50) };
 
@@ -114,18 +112,17 @@ public class GameScene
         GameObject managers = Obj("GameManager", root);
         Game = Add<GameManager>(managers);
         Game.Player = Player;
-        Game.Menu = Menu;
         Game.ScoreManager = Add<ScoreManager>(managers);
         Game.ScoreManager.recordRainbow = Rainbow;
+        CloudSaveManager cloudSave = Add<CloudSaveManager>(managers);
+        Game.SaveManager = Add<SaveManager>(managers);
+        Game.SaveManager.CloudManager = cloudSave;
         Game.DifficultyManager = Add<DifficultyManager>(managers);
         SetDifficulty(Game.DifficultyManager);
         Game.CurrencyManager = Add<CurrencyManager>(managers);
         Game.CheckpointManager = Add<CheckpointManager>(managers);
         Game.SkinController = Add<SkinsController>(managers);
         Game.SkinController.Skins = skins;
-        CloudSaveManager cloudSave = Add<CloudSaveManager>(managers);
-        Game.SaveManager = Add<SaveManager>(managers);
-        Game.SaveManager.CloudManager = cloudSave;
         Add<InputHandler>(managers);
         Add<AdManager>(managers).DeathsPerAd = 3;
         Social = Add<SocialSystem>(managers);
@@ -172,6 +169,8 @@ public class GameScene
         spin.zAxis = 1;
 
         // the UI: one panel per MenuState
+        Game.Menu = Menu = Obj<Menu>("Menu", canvas);
+        Menu.skinsOffset = new Vector3(-20, 0, 0);
         GameObject mainPanel = Obj("MainMenu", canvas, ui: true);
         CheckpointMenu = Add<CheckpointMenu>(mainPanel);
         Add<ToggleGroup>(mainPanel);
