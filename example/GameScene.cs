@@ -40,7 +40,7 @@ public class GameScene
     public DEBUG_SaveData DebugPanel;
     public SocialSystem Social;
     public TMPTextUpdate TipText;
-    public Button PlayButton, RetryButton, MenuButton, SkinsButton, ContinueButton, PauseButton, ResumeButton, ClaimButton;
+    public Button PlayButton, RetryButton, MenuButton, SkinsButton, BackButton, ContinueButton, PauseButton, ResumeButton, ClaimButton;
 
     /// <summary>Builds the scene in a clean session, with saves under dataPath; Load() then activates it.</summary>
     public GameScene(string dataPath)
@@ -226,6 +226,7 @@ public class GameScene
 
         GameObject skinPanel = Obj("SkinMenu", canvas, ui: true);
         foreach (Skin skin in skins) Btn(skin.displayName, skinPanel.transform, () => Game.SkinController.SelectSkin(skin));
+        BackButton = Btn("Back", skinPanel.transform, Gameover.BackToMenu);
         Menu.Panels = new[] { mainPanel, hudPanel, settingsPanel, gameoverPanel, skinPanel };
 
         Coins = Label("Coins", canvas);
@@ -240,6 +241,7 @@ public class GameScene
         Rewards._shineAnimator = Obj<Animator>("Shine", Rewards.GiftBox.transform, ui: true);
         ClaimButton = Rewards.ClaimButton = Btn("Claim", Rewards.transform, Rewards.ClaimReward);
         Rewards.ClaimText = Label("ClaimText", Rewards.transform);
+        Rewards.ClaimText.text = "Claim your reward";
         Rewards.TimeRemainingText = Label("TimeRemaining", Rewards.transform);
         Btn("Close", Rewards.transform, () => Rewards.OpenRewardWindow(false));
         for (int day = 1; day <= 7; day++)

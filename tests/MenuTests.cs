@@ -58,7 +58,7 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
-    public void J12_AfterGameOverRetryMenuOrSkins()
+    public void J12_AfterGameOverRetryMenuOrSkinsAndBack()
     {
         LaunchWith(coins: 50);
         Play();
@@ -81,6 +81,10 @@ public class MenuTests : SceneTest
         Scene.Run(1.5f);
         Assert.Equal(Menu.MenuState.SkinMenu, Scene.Screen);
         Assert.Equal(Scene.Menu.skinsOffset.x, CameraX, 2);
+        Assert.True(GameScene.Press(Scene.BackButton));
+        Scene.Run(1.5f);
+        Assert.Equal(Menu.MenuState.MainMenu, Scene.Screen);
+        Assert.Equal(Scene.CameraControl.offset.x, CameraX, 2);
     }
 
     [Fact]
