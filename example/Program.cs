@@ -20,10 +20,12 @@ public static class Program
         var keys = new ConcurrentQueue<char>();
         new Thread(() =>
         {
+            int previous = 0;
             while (true)
             {
                 int c = Console.IsInputRedirected ? Console.In.Read() : Console.ReadKey(true).KeyChar;
-                keys.Enqueue(c < 0 ? 'q' : char.ToLowerInvariant((char)c));
+                if (c != '\n' || previous != '\r') keys.Enqueue(c < 0 ? 'q' : char.ToLowerInvariant((char)c)); // a CR LF line end is one Enter
+                previous = c;
                 if (c < 0) return;
             }
         }) { IsBackground = true }.Start();

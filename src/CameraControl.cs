@@ -124,7 +124,7 @@ public class CameraControl : MonoBehaviour
     }
     public void MoveToSkinOffset()
     {
-        _resetCamera(true);
+        _resetCamera(false);
         _moveToPosition = _originPos + GameManager.Instance.Menu.skinsOffset;
         _isMovingToPoint = true;
     }

@@ -66,6 +66,7 @@ public class CheckpointMenu : MonoBehaviour
     void _configureSelectedCheckpoint(CheckpointUI pSelectedCheckpoint)
     {
         SelectedCheckpoint = pSelectedCheckpoint;
+        StopAllCoroutines();
         StartCoroutine(SetContentPosition(ContentParent.GetComponent<RectTransform>(), pSelectedCheckpoint.GetComponent<RectTransform>()));
         PlayButton.interactable = GameManager.Instance.CheckpointManager.AvaliableCheckpoints[SelectedCheckpoint.ListIndex].StarCost <= GameManager.Instance.SaveManager.currentSave.Coins;
         SelectAudio.Play();

@@ -86,7 +86,7 @@ public class Player : MonoBehaviour
         }
         else
         {
-            _disableJumpElapsed += _disableJumpElapsed + Time.deltaTime;
+            _disableJumpElapsed += Time.deltaTime;
 
             if (_disableJumpElapsed >= _disableJumpDuration)
             {

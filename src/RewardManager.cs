@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using System;
+using System.Globalization;
 
 
 public class RewardManager : MonoBehaviour
@@ -163,7 +164,8 @@ public class RewardManager : MonoBehaviour
 
         if (!avaliable)
         {
-            TimeRemainingText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", _remaingTime.Hours, _remaingTime.Minutes, _remaingTime.Seconds+1);
+            TimeSpan shownTime = TimeSpan.FromSeconds(Math.Ceiling(_remaingTime.TotalSeconds));
+            TimeRemainingText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)shownTime.TotalHours, shownTime.Minutes, shownTime.Seconds);
         }
     }
 
@@ -174,7 +176,7 @@ public class RewardManager : MonoBehaviour
         string LastClaimedTime = GameManager.Instance.SaveManager.currentAuxSave.DailyRewardClaimedTime;
         if (!string.IsNullOrEmpty(LastClaimedTime))
         {
-            _lastClaimedTime = DateTime.Parse(LastClaimedTime);
+            _lastClaimedTime = DateTime.Parse(LastClaimedTime, CultureInfo.InvariantCulture);
             return true;
         } else
         {
@@ -184,7 +186,7 @@ public class RewardManager : MonoBehaviour
 
     void _saveDateTime()    //called in ClaimReward
     {
-        GameManager.Instance.SaveManager.currentAuxSave.DailyRewardClaimedTime = _lastClaimedTime.ToString();
+        GameManager.Instance.SaveManager.currentAuxSave.DailyRewardClaimedTime = _lastClaimedTime.ToString(CultureInfo.InvariantCulture);
         GameManager.Instance.SaveManager.currentAuxSave.CurrentRewardDay = _currentRewardDay;
         GameManager.Instance.SaveManager.SaveAuxSaveFile(GameManager.Instance.SaveManager.currentAuxSave);
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -26,7 +27,7 @@ public class MenuTests : SceneTest
     {
         SaveManager.AuxSaveGame aux = Game.SaveManager.currentAuxSave;
         aux.CurrentRewardDay = day;
-        aux.DailyRewardClaimedTime = DateTime.UtcNow.AddDays(-daysSinceClaim).ToString();
+        aux.DailyRewardClaimedTime = DateTime.UtcNow.AddDays(-daysSinceClaim).ToString(CultureInfo.InvariantCulture);
         Game.SaveManager.SaveAuxSaveFile(aux);
         Launch();
     }
@@ -38,10 +39,14 @@ public class MenuTests : SceneTest
         Assert.Equal(new[] { "0", "10" }, Column(u => u.CloudNumberUI));
         Assert.Equal(new[] { "0", "6" }, Column(u => u.StarCostUI));
         var ten = Scene.CheckpointMenu.CheckpointUIElements[1];
+        ten.GetComponent<RectTransform>().anchoredPosition = new Vector2(300, 0); // where the list's layout puts it
         ten.MyToggle.isOn = true;
         Assert.False(Scene.PlayButton.interactable);
+        Scene.Run(0.1f);
         Game.CurrencyManager.ChangeCoins(1);
         Scene.CheckpointMenu.CheckpointUIElements[0].MyToggle.isOn = true;
+        Scene.Run(0.5f);
+        Assert.InRange(Scene.CheckpointMenu.ContentParent.GetComponent<RectTransform>().anchoredPosition.x, -10, 0);
         ten.MyToggle.isOn = true;
         Assert.True(GameScene.Press(Scene.PlayButton));
         Assert.Equal(0, Coins);
@@ -77,8 +82,11 @@ public class MenuTests : SceneTest
         Scene.Run(1);
         Assert.Equal(1, Score);
         Die();
+        float from = CameraX;
         Assert.True(GameScene.Press(Scene.SkinsButton));
-        Scene.Run(1.5f);
+        Scene.Run(0.5f);
+        Assert.Equal((from + Scene.Menu.skinsOffset.x) / 2, CameraX, 1);
+        Scene.Run(1);
         Assert.Equal(Menu.MenuState.SkinMenu, Scene.Screen);
         Assert.Equal(Scene.Menu.skinsOffset.x, CameraX, 2);
         Assert.True(GameScene.Press(Scene.BackButton));
@@ -185,6 +193,8 @@ public class MenuTests : SceneTest
     [Fact]
     public void J17_TheDailyRewardIsClaimedOncePerDay()
     {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
         Launch();
         Assert.True(GameScene.Press(Scene.Rewards.GiftBox));
         Assert.True(GameScene.Press(Scene.ClaimButton));
@@ -193,7 +203,9 @@ public class MenuTests : SceneTest
         Assert.True(Scene.Rewards.TimeRemainingText.gameObject.activeSelf);
         Assert.False(GameScene.Press(Scene.ClaimButton));
 
-        Launch();
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // the device's locale changed since the claim
+        try { Launch(); }
+        finally { CultureInfo.CurrentCulture = culture; }
         Assert.Equal(2, Game.SaveManager.currentAuxSave.CurrentRewardDay);
         Assert.False(string.IsNullOrEmpty(Game.SaveManager.currentAuxSave.DailyRewardClaimedTime));
         Assert.False(GameScene.Press(Scene.ClaimButton));
