@@ -13,6 +13,12 @@ public class Currency : MonoBehaviour
         SaveManager.onFileLoad += UpdateCurrencyUI;
     }
 
+    private void OnDestroy()
+    {
+        CurrencyManager.OnUpdateCurrencyUI -= UpdateCurrencyUI;
+        SaveManager.onFileLoad -= UpdateCurrencyUI;
+    }
+
 
 
 

@@ -59,10 +59,9 @@ public class DifficultyManager : MonoBehaviour
     {
         CurrentCount += 1;
         _starSpawnCounter += 1;
-        if (CurrentCount >= IncreaseDifficultyCount)
+        if (CurrentCount % IncreaseDifficultyCount == 0)
         {
             IncreaseDifficulty();
-            CurrentCount = 0;
         }
         _increaseStarSpawnRate();
 

@@ -37,7 +37,7 @@ public class ForegroundPiece : MonoBehaviour
     {
         int index = Random.Range(0, foreground.foregroundElements.Count);
         ForegroundPiece result = foreground.foregroundElements[index].GetComponent<ForegroundPiece>();
-        if (Mathf.Abs(Vector3.Distance(transform.position, result.transform.position)) >= 10)
+        if (Mathf.Round(Vector3.Distance(transform.position, result.transform.position)) >= 10)
         {
             return result;
         }

@@ -25,6 +25,13 @@ public class Star : MonoBehaviour
         gameObject.SetActive(false);
     }
 
+    private void OnDestroy()
+    {
+        GameManager.OnGameReset -= ResetStarValue;
+        DifficultyManager.OnSpawnStar -= SpawnStar;
+        DifficultyManager.OnStarValueIncrease -= IncreaseValue;
+    }
+
     // Update is called once per frame
     void Update()
     {
@@ -37,6 +44,7 @@ public class Star : MonoBehaviour
     void IncreaseValue(int amount)
     {
         _currentvalue += amount;
+        TextStarValue.text = _currentvalue.ToString();
     }
     void ResetStarValue()
     {
@@ -57,6 +65,7 @@ public class Star : MonoBehaviour
             transform.position = choosenCloud.transform.position + Offset;
             transform.parent = choosenCloud.transform.parent;
             gameObject.SetActive(true);
+            GetComponent<Collider2D>().enabled = true;
             _anim.SetTrigger("Reset");
             hasReset = false;
         }
@@ -79,6 +88,7 @@ public class Star : MonoBehaviour
             GameManager.Instance.CurrencyManager.ChangeCoins(_currentvalue);
             starCollectAudio.Play();
             _anim.SetTrigger("Explode");
+            GetComponent<Collider2D>().enabled = false;
         }
 
     }

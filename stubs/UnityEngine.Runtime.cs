@@ -49,6 +49,7 @@ namespace UnityEngine
     {
         public const float Epsilon = float.Epsilon;
         public static float Abs(float f) { return Math.Abs(f); }
+        public static float Round(float f) { return (float)Math.Round(f); }
         public static int Max(int a, int b) { return Math.Max(a, b); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Log10(float f) { return (float)Math.Log10(f); }
