@@ -83,7 +83,7 @@ public class CameraControl : MonoBehaviour
 
     private void _followTarget(bool isGrounded)
     {
-        if ((!_isMovingToPoint))
+        if (!_isMovingToPoint)
         {
             _resetCamera(isGrounded);
         }

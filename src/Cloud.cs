@@ -74,7 +74,7 @@ public class Cloud : MonoBehaviour
             {
                 _speed = GameManager.Instance.DifficultyManager.CurrentSinkSpeed;
 
-                Vector2 lerp = Vector2.Lerp(_origin, _destination, finalTime / 1);
+                Vector2 lerp = Vector2.Lerp(_origin, _destination, finalTime);
                 // set the offset
                 GetComponent<BoxCollider2D>().offset = lerp;
 

@@ -26,7 +26,7 @@ public class CloudPicker : MonoBehaviour
         if (CloudGroupList.Count > 0)
         {
 
-            CloudPicker.CloudGroup clouds = CloudGroupList[0];
+            CloudGroup clouds = CloudGroupList[0];
 
             GameObject randomCloud = _randomCloud(clouds.Clouds);
 
@@ -43,7 +43,7 @@ public class CloudPicker : MonoBehaviour
     {
         if(CloudGroupList.Count>0)
         {
-            CloudPicker.CloudGroup clouds = CloudGroupList[0];
+            CloudGroup clouds = CloudGroupList[0];
 
             GameObject checkpointCloud = clouds.CheckPointCloud;
 

@@ -78,7 +78,7 @@ public class CloudSaveManager : MonoBehaviour
         {
             _convertedLoadList = loadIList(NPBinding.CloudServices.GetList(_cloudUnlockedList));
             
-            tempLoad.UnlockedList = (ConvertUnlockList(_convertedLoadList,false));
+            tempLoad.UnlockedList = ConvertUnlockList(_convertedLoadList,false);
         }
         if(tempLoad.UnlockedList!=null){
             if(tempLoad.UnlockedList.Count<1){
@@ -193,7 +193,7 @@ public class CloudSaveManager : MonoBehaviour
     void _ResolveDoubleKey(string _Key, double _LocalValue)
     {
         double _ServerValue = NPBinding.CloudServices.GetDouble(_Key);
-        int highValue = (Mathf.Max((int)_LocalValue, (int)_ServerValue));
+        int highValue = Mathf.Max((int)_LocalValue, (int)_ServerValue);
         NPBinding.CloudServices.SetDouble(_Key, highValue);
         _LocalValue = highValue;
         Debug.Log("key = " + _Key + " : resolving double key conflict. new value is set to " + highValue + ": cloud value = " + _ServerValue + ": local value = " + _LocalValue);

@@ -56,7 +56,7 @@ public class GameManager : MonoBehaviour
         isPlaying = true;
         ScoreManager.isNewRecordSet = false;
 
-        TutorialManager.gameObject.SetActive((ScoreManager.Score<1));
+        TutorialManager.gameObject.SetActive(ScoreManager.Score<1);
 
     }
 
@@ -65,7 +65,7 @@ public class GameManager : MonoBehaviour
         isPlaying = true;
         ScoreManager.isNewRecordSet = false;
 
-        TutorialManager.gameObject.SetActive((CloudNumber < 1));
+        TutorialManager.gameObject.SetActive(CloudNumber < 1);
 
     }
 

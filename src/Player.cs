@@ -46,7 +46,7 @@ public class Player : MonoBehaviour
 
     public void EquipSkin(string spriteSheetName)
     {
-        currentSprites = Resources.LoadAll<Sprite>(("Sprites/" + spriteSheetName));
+        currentSprites = Resources.LoadAll<Sprite>("Sprites/" + spriteSheetName);
     }
     // Update is called once per frame
     void Update()
