@@ -146,8 +146,7 @@ public class Background : MonoBehaviour
     //gets the curent positon of the background piece 
     public Vector3 CurrentPieceTransform(int BackgroundElement, int Piece)
     {
-        Vector3 _positon = BackgroundLayer[BackgroundElement].BackgroundElementPool[Piece].transform.position;
-        return _positon;
+        return BackgroundLayer[BackgroundElement].BackgroundElementPool[Piece].transform.position;
     }
     //moves the first background piece to the end of the pool
     public void TileBackgroundPiece(int LayerIndex)

@@ -28,9 +28,7 @@ public class CloudPicker : MonoBehaviour
 
             CloudGroup clouds = CloudGroupList[0];
 
-            GameObject randomCloud = _randomCloud(clouds.Clouds);
-
-            return randomCloud;
+            return _randomCloud(clouds.Clouds);
         }
         else
         {
@@ -45,9 +43,7 @@ public class CloudPicker : MonoBehaviour
         {
             CloudGroup clouds = CloudGroupList[0];
 
-            GameObject checkpointCloud = clouds.CheckPointCloud;
-
-            return checkpointCloud;
+            return clouds.CheckPointCloud;
 
         }
         else

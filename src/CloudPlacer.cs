@@ -50,16 +50,12 @@ public class CloudPlacer : MonoBehaviour
     }
     private AllowedPieces _selectRandomMapPiece()
     {
-        AllowedPieces result = null;
-        int index = 0;
         List<int> randomPieces = new List<int>();
         for (int i = 0; i < allowedPieces.Count; i++)
         {
             randomPieces.Add(i);
         }
-        index = _randomIndex(randomPieces.Count);
-        result = allowedPieces[index];
-        return result;
+        return allowedPieces[_randomIndex(randomPieces.Count)];
     }
     public void GenerateNextPiece(int batchnumber, int previousNumber, Player player, bool isFirstSet)
     {

@@ -106,7 +106,6 @@ public class DifficultyManager : MonoBehaviour
 
     public int RandomMovementPattern()
     {
-        int Pattern = 0;
         int _MaxMtLevel = 1;
         //checks to ensure there are enough difficulties implamented
         if (CurrentDifficulty > DifficultyLevelList.Count)
@@ -122,9 +121,7 @@ public class DifficultyManager : MonoBehaviour
         DifficultyLevel _difficultyLevel = DifficultyLevelList[Random.Range(0, _MaxMtLevel)];
 
         //chooses a movment pattern from selected difficulties
-        Pattern = _difficultyLevel.MovementPatterns[Random.Range(0, _difficultyLevel.MovementPatterns.Length)];
-
-        return Pattern;
+        return _difficultyLevel.MovementPatterns[Random.Range(0, _difficultyLevel.MovementPatterns.Length)];
     }
 
     public float DifficultySpeed()
