@@ -110,11 +110,11 @@ public class Background : MonoBehaviour
                 if (j >= BackgroundLayer[i].BackgroundElementPool.Count)
                 {
                     // instantiate object at the up the right position 
-                    GameObject _pieceCloneground = Instantiate(BackgroundLayer[i].BackgroundElement, BackgroundLayer[i].PoolerParent.transform);
+                    GameObject _pieceClone = Instantiate(BackgroundLayer[i].BackgroundElement, BackgroundLayer[i].PoolerParent.transform);
                     // first gets the transform of current background piece then adds bar width to set positon for second background piece
-                    _pieceCloneground.transform.position = CurrentPieceTransform(i, index) + new Vector3(BackgroundLayer[i].TileWidth, 0, 0);
+                    _pieceClone.transform.position = CurrentPieceTransform(i, index) + new Vector3(BackgroundLayer[i].TileWidth, 0, 0);
 
-                    BackgroundLayer[i].BackgroundElementPool.Add(_pieceCloneground);
+                    BackgroundLayer[i].BackgroundElementPool.Add(_pieceClone);
                     index ++;
                 }
 

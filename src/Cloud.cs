@@ -10,7 +10,7 @@ public class Cloud : MonoBehaviour
 
     private bool hasPlayer;
     private bool _trigged;
-    private float finalTime;
+    private float sinkProgress;
     private bool isStruggling;
     private float _speed;
     public bool isCheckpointCloud;
@@ -67,18 +67,18 @@ public class Cloud : MonoBehaviour
         if (hasPlayer && GameManager.Instance.isPlaying)
         {
             // lerp the position to destination position
-            finalTime += _speed * Time.deltaTime;
+            sinkProgress += _speed * Time.deltaTime;
 
 
-            if (finalTime < 1)
+            if (sinkProgress < 1)
             {
                 _speed = GameManager.Instance.DifficultyManager.CurrentSinkSpeed;
 
-                Vector2 lerp = Vector2.Lerp(_origin, _destination, finalTime);
+                Vector2 lerp = Vector2.Lerp(_origin, _destination, sinkProgress);
                 // set the offset
                 GetComponent<BoxCollider2D>().offset = lerp;
 
-                if (finalTime > StuggleTime && !isStruggling)
+                if (sinkProgress > StuggleTime && !isStruggling)
                 {
                     OnPlayerStruggle();
                     isStruggling = true;
@@ -87,7 +87,7 @@ public class Cloud : MonoBehaviour
             //timer done, disable the collider
             else
             {
-                finalTime = 0;
+                sinkProgress = 0;
                 GetComponent<BoxCollider2D>().enabled = false;
            
             }
@@ -108,7 +108,7 @@ public class Cloud : MonoBehaviour
     public void ResetCloud()
     {
         // remove timer 
-        finalTime = 0;
+        sinkProgress = 0;
         // remove stugglecondition
         isStruggling = false;
 

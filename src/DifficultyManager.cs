@@ -33,7 +33,7 @@ public class DifficultyManager : MonoBehaviour
 
     public int FrequencyOfValueIncrease;
     public int ValueIncreaseAmount;
-    private int _starSpawnCounter;
+    private int _starValueCounter;
 
     private float _currentRate;
 
@@ -58,7 +58,7 @@ public class DifficultyManager : MonoBehaviour
     void DifficultyIncreaseCounter()
     {
         CurrentCount += 1;
-        _starSpawnCounter += 1;
+        _starValueCounter += 1;
         if (CurrentCount % IncreaseDifficultyCount == 0)
         {
             IncreaseDifficulty();
@@ -66,9 +66,9 @@ public class DifficultyManager : MonoBehaviour
         _increaseStarSpawnRate();
 
         //star collectible value changes
-        if(_starSpawnCounter >= FrequencyOfValueIncrease)
+        if(_starValueCounter >= FrequencyOfValueIncrease)
         {
-            _starSpawnCounter = 0;
+            _starValueCounter = 0;
             OnStarValueIncrease(ValueIncreaseAmount);
         }
 
@@ -82,10 +82,10 @@ public class DifficultyManager : MonoBehaviour
     public void SetDifficulty(int CloudNumber)
     {
         CurrentCount = CloudNumber / IncreaseDifficultyCount;
-        _starSpawnCounter = CloudNumber / FrequencyOfValueIncrease;
+        _starValueCounter = CloudNumber / FrequencyOfValueIncrease;
 
         IncreaseDifficulty(CurrentCount);
-        OnStarValueIncrease(ValueIncreaseAmount* _starSpawnCounter);
+        OnStarValueIncrease(ValueIncreaseAmount* _starValueCounter);
 
         for (int i = 0; i < CloudNumber; i++)
         {
@@ -93,7 +93,7 @@ public class DifficultyManager : MonoBehaviour
         }
 
         CurrentCount = 0;
-        _starSpawnCounter = 0;
+        _starValueCounter = 0;
     }
 
     void _increaseStarSpawnRate()
@@ -106,19 +106,19 @@ public class DifficultyManager : MonoBehaviour
 
     public int RandomMovementPattern()
     {
-        int _MaxMtLevel = 1;
+        int _maxLevel = 1;
         //checks to ensure there are enough difficulties implamented
         if (CurrentDifficulty > DifficultyLevelList.Count)
         {
-            _MaxMtLevel = DifficultyLevelList.Count;
+            _maxLevel = DifficultyLevelList.Count;
         }
         else
         {
-            _MaxMtLevel = CurrentDifficulty;
+            _maxLevel = CurrentDifficulty;
         }
 
         // chooses a difficulty
-        DifficultyLevel _difficultyLevel = DifficultyLevelList[Random.Range(0, _MaxMtLevel)];
+        DifficultyLevel _difficultyLevel = DifficultyLevelList[Random.Range(0, _maxLevel)];
 
         //chooses a movment pattern from selected difficulties
         return _difficultyLevel.MovementPatterns[Random.Range(0, _difficultyLevel.MovementPatterns.Length)];
@@ -152,9 +152,9 @@ public class DifficultyManager : MonoBehaviour
         SinkSpeedIncrease();
     }
 
-    public void IncreaseDifficulty(int CloudNumber)
+    public void IncreaseDifficulty(int Difficulty)
     {
-        CurrentDifficulty = CloudNumber;
+        CurrentDifficulty = Difficulty;
         SinkSpeedIncrease();
     }
 
@@ -162,7 +162,7 @@ public class DifficultyManager : MonoBehaviour
     {
         _currentRate = StarSpawnStartRate;
         CurrentCount = 0;
-        _starSpawnCounter = 0;
+        _starValueCounter = 0;
         CurrentDifficulty = 0;
         CurrentSinkSpeed = CloudSinkDefaultSpeed;
     }
