@@ -6,7 +6,7 @@ using Xunit;
 public class LaunchAndPlayTests : SceneTest
 {
     [Fact]
-    public void J1_LaunchLoadsTheSavesAndShowsTheMainMenu()
+    public void LaunchLoadsTheSavesAndShowsTheMainMenu()
     {
         Launch();
         Assert.True(File.Exists(Path.Combine(DataPath, SaveManager.saveFileName)));
@@ -28,7 +28,7 @@ public class LaunchAndPlayTests : SceneTest
     }
 
     [Fact]
-    public void J2_PlayStartsARunFromTheFirstCloud()
+    public void PlayStartsARunFromTheFirstCloud()
     {
         Launch();
         Play();
@@ -40,7 +40,7 @@ public class LaunchAndPlayTests : SceneTest
     }
 
     [Fact]
-    public void J3_SpaceJumpsToTheNextCloud()
+    public void SpaceJumpsToTheNextCloud()
     {
         Launch();
         Play();
@@ -55,7 +55,7 @@ public class LaunchAndPlayTests : SceneTest
     }
 
     [Fact]
-    public void J3_ATouchJumpsUnlessItIsOverUI()
+    public void ATouchJumpsUnlessItIsOverUI()
     {
         Launch();
         Play();
@@ -68,7 +68,7 @@ public class LaunchAndPlayTests : SceneTest
     }
 
     [Fact]
-    public void J3_NothingJumpsWhilePausedOrDead()
+    public void NothingJumpsWhilePausedOrDead()
     {
         Launch();
         Play();

@@ -33,7 +33,7 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
-    public void J11_PlayFromACheckpointPaysItsCostAndCountsOnFromIt()
+    public void PlayFromACheckpointPaysItsCostAndCountsOnFromIt()
     {
         LaunchWith(coins: 5, record: 19);
         Assert.Equal(new[] { "0", "10" }, Column(u => u.CloudNumberUI));
@@ -63,7 +63,7 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
-    public void J12_AfterGameOverRetryMenuOrSkinsAndBack()
+    public void AfterGameOverRetryMenuOrSkinsAndBack()
     {
         LaunchWith(coins: 50);
         Play();
@@ -96,7 +96,7 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
-    public void J13_ContinueAfterAnAdFromTheCloudItFellFrom()
+    public void ContinueAfterAnAdFromTheCloudItFellFrom()
     {
         Launch();
         Play();
@@ -132,7 +132,7 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
-    public void J14_PauseStopsInputAndTimeUntilResume()
+    public void PauseStopsInputAndTimeUntilResume()
     {
         Launch();
         Play();
@@ -151,7 +151,7 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
-    public void J15_SkinsAreBoughtEquippedAndKept()
+    public void SkinsAreBoughtEquippedAndKept()
     {
         LaunchWith(coins: 40);
         Skin llama = Game.SkinController.Skins[1];
@@ -181,7 +181,7 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
-    public void J16_TheCoinsTextShowsTheSavedCoins()
+    public void TheCoinsTextShowsTheSavedCoins()
     {
         Launch();
         Game.CurrencyManager.ChangeCoins(25);
@@ -191,7 +191,7 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
-    public void J17_TheDailyRewardIsClaimedOncePerDay()
+    public void TheDailyRewardIsClaimedOncePerDay()
     {
         CultureInfo culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = new CultureInfo("en-US");

@@ -28,7 +28,7 @@ public class ServiceTests : SceneTest
     }
 
     [Fact]
-    public void J18_TheLocalSaveFilesKeepTheProgressAcrossLaunches()
+    public void TheLocalSaveFilesKeepTheProgressAcrossLaunches()
     {
         Launch();
         Assert.True(GameScene.Press(Scene.ClaimButton));
@@ -49,7 +49,7 @@ public class ServiceTests : SceneTest
     }
 
     [Fact]
-    public void J19_TheCloudKeepsTheSaveForAFreshInstallAndOtherDevices()
+    public void TheCloudKeepsTheSaveForAFreshInstallAndOtherDevices()
     {
         Launch();
         Assert.True(GameScene.Press(Scene.ClaimButton));
@@ -85,7 +85,7 @@ public class ServiceTests : SceneTest
     }
 
     [Fact]
-    public void J20_TheDebugPanelShowsTheSavesAndCountsTheCalls()
+    public void TheDebugPanelShowsTheSavesAndCountsTheCalls()
     {
         Launch();
         DEBUG_SaveData panel = Scene.DebugPanel;
@@ -107,7 +107,7 @@ public class ServiceTests : SceneTest
     }
 
     [Fact]
-    public void J21_TheRecordGoesToTheLeaderboard()
+    public void TheRecordGoesToTheLeaderboard()
     {
         Launch();
         Assert.Contains("Local User Details", Log.ToString());
@@ -133,7 +133,7 @@ public class ServiceTests : SceneTest
     }
 
     [Fact]
-    public void J22_TheStoreSellsStarsOnlyWhenPaid()
+    public void TheStoreSellsStarsOnlyWhenPaid()
     {
         Launch();
         Button buy = Scene.Store.GetComponent<Button>();
@@ -156,7 +156,7 @@ public class ServiceTests : SceneTest
     }
 
     [Fact]
-    public void J23_EveryThirdDeathOverTenShowsAnAdButNoneOnceAdFree()
+    public void EveryThirdDeathOverTenShowsAnAdButNoneOnceAdFree()
     {
         Launch();
         Play();
@@ -178,7 +178,7 @@ public class ServiceTests : SceneTest
     }
 
     [Fact]
-    public void J24_ThePrivacyGateAsksOnceAndOpensItsTerms()
+    public void ThePrivacyGateAsksOnceAndOpensItsTerms()
     {
         Launch();
         Animator gate = Scene.Privacy.GetComponent<Animator>();
@@ -196,7 +196,7 @@ public class ServiceTests : SceneTest
     }
 
     [Fact]
-    public void J25_SoundLevelsAreSetInDecibelsAndKeptForTheNextLaunch()
+    public void SoundLevelsAreSetInDecibelsAndKeptForTheNextLaunch()
     {
         Launch();
         Play();
@@ -222,7 +222,7 @@ public class ServiceTests : SceneTest
     }
 
     [Fact]
-    public void J26_TheSceneryFollowsTheCameraAndThePlayer()
+    public void TheSceneryFollowsTheCameraAndThePlayer()
     {
         Launch();
         Transform cam = Scene.CameraControl.transform;
@@ -255,7 +255,7 @@ public class ServiceTests : SceneTest
     }
 
     [Fact]
-    public void J26_TheUIHelpersMirrorLockAndAsk()
+    public void TheUIHelpersMirrorLockAndAsk()
     {
         Launch();
         Play();

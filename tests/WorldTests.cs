@@ -24,7 +24,7 @@ public class WorldTests : SceneTest
     int Count(string line) { return Log.ToString().Split(line).Length - 1; }
 
     [Fact]
-    public void J4_CloudsKeepComingFromThePool()
+    public void CloudsKeepComingFromThePool()
     {
         Launch();
         Play();
@@ -43,7 +43,7 @@ public class WorldTests : SceneTest
     }
 
     [Fact]
-    public void J5_TheCloudSinksThenPacaStrugglesAndFalls()
+    public void TheCloudSinksThenPacaStrugglesAndFalls()
     {
         Launch();
         Play();
@@ -70,7 +70,7 @@ public class WorldTests : SceneTest
     }
 
     [Fact]
-    public void J6_TheAbyssEndsTheRunSavesAndPostsTheRecord()
+    public void TheAbyssEndsTheRunSavesAndPostsTheRecord()
     {
         Launch();
         Play();
@@ -95,7 +95,7 @@ public class WorldTests : SceneTest
     }
 
     [Fact]
-    public void J7_TheRainbowMarksTheRecordAndPlaysWhenItIsBeaten()
+    public void TheRainbowMarksTheRecordAndPlaysWhenItIsBeaten()
     {
         Launch();
         Play();
@@ -121,7 +121,7 @@ public class WorldTests : SceneTest
     }
 
     [Fact]
-    public void J8_EveryFiveCloudsItGetsHarderUntilANewGame()
+    public void EveryFiveCloudsItGetsHarderUntilANewGame()
     {
         Launch();
         Play();
@@ -160,7 +160,7 @@ public class WorldTests : SceneTest
     }
 
     [Fact]
-    public void J9_AStarAheadGivesItsValueAndComesBack()
+    public void AStarAheadGivesItsValueAndComesBack()
     {
         Launch();
         Play();
@@ -181,7 +181,7 @@ public class WorldTests : SceneTest
     }
 
     [Fact]
-    public void J10_ACheckpointCloudPaysItsNumberOnce()
+    public void ACheckpointCloudPaysItsNumberOnce()
     {
         Launch();
         Scene.Menu.StartGame(18);
